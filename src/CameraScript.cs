@@ -210,9 +210,8 @@ public class CameraScript : MonoBehaviour
             _camera.nearClipPlane = Mathf.Abs(chaseNearClip - perspNearClip) * positionBezierPoint.y + Mathf.Min(chaseNearClip, perspNearClip);
             _transform.localRotation = Quaternion.Lerp(GI.camTrackerChaseTransform.localRotation, GI.camTrackerPerspTransform.localRotation, fovBezierPoint.y);
             
-            // Snaps yaw to a multiple of 90 by rounding (y+45)/90: a yaw of 30 gives 90, and 100
-            // gives 180.
-            float yRotOffset = Mathf.Round((_transform.localEulerAngles.y + 45) / 90) * 90;
+            // Snaps yaw to the nearest multiple of 90: a yaw of 30 gives 0, and 100 gives 90.
+            float yRotOffset = Mathf.Round(_transform.localEulerAngles.y / 90) * 90;
             GI.cameraRotation.transform.rotation = GI.playerTrackerTransform.rotation;
             GI.cameraRotation.transform.Rotate(0, yRotOffset, 0);
             GI.skyboxCamera.transform.localPosition = Vector3.Lerp(chaseSkyboxPosition, perspSkyboxPosition, positionBezierPoint.y);
@@ -458,6 +457,6 @@ public class CameraScript : MonoBehaviour
         System.IO.File.WriteAllBytes(GI.pathRoot + GI.pathScreenshots + "/" + filename, bytes);
 
         GI.debugLogEnabled = logEnabled;
-        GI.Log("Saved screenshot to: " + GI.pathRoot + GI.pathScreenshots + "/ " + filename);
+        GI.Log("Saved screenshot to: " + GI.pathRoot + GI.pathScreenshots + "/" + filename);
     }
 }

@@ -145,8 +145,7 @@ namespace UnityEngine
 
         static float Degrees(float radians)
         {
-            float degrees = (radians / Deg2Rad) % 360;
-            return degrees < 0 ? degrees + 360 : degrees;
+            return (radians / Deg2Rad % 360 + 360) % 360;
         }
     }
 
