@@ -90,10 +90,11 @@ namespace UnityEngine
             colors.CopyTo(pixels, 0);
         }
 
-        // A PNG lists its top row first.
+        // A PNG lists its top row first. The opaque alpha channel keeps BigGustave from writing a palette, which
+        // it gets wrong for pictures of few colours.
         public byte[] EncodeToPNG()
         {
-            PngBuilder builder = PngBuilder.Create(width, height, false);
+            PngBuilder builder = PngBuilder.Create(width, height, true);
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
