@@ -230,7 +230,7 @@ public class CameraScript : MonoBehaviour
     {
         if (!orbiting && direction != 0)
         {
-            if (orbitRestricted == true || zooming || orbiting)
+            if (orbitRestricted == true || zooming || rotating)
             {
                 return;
             }

@@ -162,6 +162,11 @@ public class JobTests
         scene.cameraScript.Orbit(1);
         scene.cameraScript.Rotate(1);
         Assert.False(scene.cameraScript.rotating);
+        scene.Settle();
+
+        scene.cameraScript.Rotate(1);
+        scene.cameraScript.Orbit(1);
+        Assert.False(scene.cameraScript.orbiting);
     }
 
     [Fact]
