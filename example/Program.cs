@@ -67,14 +67,14 @@ public class Scene
 
     public void Frame()
     {
-        foreach (GameObject gameObject in objects)
+        if (!started)
         {
-            if (!started)
+            foreach (GameObject gameObject in objects)
             {
                 gameObject.SendMessage("Start");
             }
+            started = true;
         }
-        started = true;
         foreach (GameObject gameObject in objects)
         {
             gameObject.SendMessage("Update");
