@@ -319,7 +319,7 @@ public class CameraScript : MonoBehaviour
         // Delta is always 0..359, so the roll goes one way only: 270 to 0 rolls 90. It applies at
         // once, without the rotating flag.
         int delta = ((degreesTarget - oldRotation) % 360 + 360) % 360;
-        _transform.Rotate(0, 0, (float) delta);
+        _transform.Rotate(0, 0, delta);
         currentRotationDegrees = ((currentRotationDegrees + delta) % 360 + 360) % 360;
         GI.onOrientationChange();
         // Returning the old value lets a caller roll back.
