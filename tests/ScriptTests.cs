@@ -4,13 +4,13 @@ using BigGustave;
 using UnityEngine;
 using Xunit;
 
-public class JobTests
+public class ScriptTests
 {
     Scene scene = new Scene();
     StringWriter output = new StringWriter();
     int orientationChanges = 0;
 
-    public JobTests()
+    public ScriptTests()
     {
         Console.SetOut(output);
         scene.game.orientationChanged += () => orientationChanges++;
